@@ -14,6 +14,23 @@ namespace LicensePortalSharpoint
 {
     public class CheckSharepointLicense : IPlugin
     {
+        // The licence service's address; a non-empty unsecure configuration of the plug-in step
+        // replaces it.
+        private readonly string licenseServiceAddress = "https://licensing.example/DCRMPluginLicenseAddOn.svc";
+
+        public CheckSharepointLicense()
+        {
+        }
+
+        // CRM hands the plug-in step's unsecure and secure configuration to this constructor.
+        public CheckSharepointLicense(string unsecureConfig, string secureConfig)
+        {
+            if (!string.IsNullOrEmpty(unsecureConfig))
+            {
+                licenseServiceAddress = unsecureConfig;
+            }
+        }
+
         public void Execute(IServiceProvider serviceProvider)
         {
             string Encryptedvalues = "";
@@ -150,7 +167,7 @@ namespace LicensePortalSharpoint
                                 // This is kept outside the try body's locals so the catch handlers
                                 // can return the stored product value.
                                 Encryptedvalues = field2;
-                                channelFactory = new ChannelFactory<DCRMPluginLicenseAddOnIService>(new CustomBinding(new HttpsTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress("https://licensing.example/DCRMPluginLicenseAddOn.svc"));
+                                channelFactory = new ChannelFactory<DCRMPluginLicenseAddOnIService>(new CustomBinding(new HttpsTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress(licenseServiceAddress));
                                 channel = channelFactory.CreateChannel();
                                 // Arguments go in the service's order: encrypted data, temp
                                 // licence key, then the time zone's standard name.
