@@ -365,8 +365,8 @@ namespace LicensePortalSharpoint
             aes.Key = key;
             aes.IV = iv;
             MemoryStream memoryStream = new MemoryStream();
-            ICryptoTransform encryptor = aes.CreateDecryptor();
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
+            ICryptoTransform decryptor = aes.CreateDecryptor();
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Write);
             string DecryptedString = string.Empty;
             try
             {
@@ -374,8 +374,8 @@ namespace LicensePortalSharpoint
                 cryptoStream.Write(decrypteddata, 0, decrypteddata.Length);
                 cryptoStream.FlushFinalBlock();
 
-                byte[] ToEncrypt = memoryStream.ToArray();
-                DecryptedString = Encoding.ASCII.GetString(ToEncrypt, 0, ToEncrypt.Length);
+                byte[] decryptedBytes = memoryStream.ToArray();
+                DecryptedString = Encoding.ASCII.GetString(decryptedBytes, 0, decryptedBytes.Length);
 
             }
             finally
