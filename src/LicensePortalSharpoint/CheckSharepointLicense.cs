@@ -33,7 +33,7 @@ namespace LicensePortalSharpoint
 
         public void Execute(IServiceProvider serviceProvider)
         {
-            string storedProduct = "";
+            string Encryptedvalues = "";
             //Extract the tracing service for use in debugging sandboxed plug-ins.
             ITracingService tracer = (ITracingService)serviceProvider.GetService(typeof(ITracingService));
             IPluginExecutionContext context = (IPluginExecutionContext)serviceProvider.GetService(typeof(IPluginExecutionContext));
@@ -88,11 +88,11 @@ namespace LicensePortalSharpoint
                         }
                         };
 
-                        var briritiadata = service.RetrieveMultiple(queryexpressionbriritiadata);
+                        var apildata = service.RetrieveMultiple(queryexpressionbriritiadata);
 
                         // When the data row is missing, nothing is sent to the service and no
                         // output is set.
-                        if (briritiadata.Entities.Count > 0)
+                        if (apildata.Entities.Count > 0)
                         {
 
 
@@ -111,7 +111,7 @@ namespace LicensePortalSharpoint
                                     userid = userid.Substring(1, userid.Length - 2);
                                 }
 
-                                var queryexpressionusersettings = new QueryExpression
+                                var queryexpresionsystemuser = new QueryExpression
                                 {
 
                                     EntityName = "usersettings",
@@ -124,16 +124,16 @@ namespace LicensePortalSharpoint
                                     }
                                 };
 
-                                var usersettings = service.RetrieveMultiple(queryexpressionusersettings);
+                                var systemuser = service.RetrieveMultiple(queryexpresionsystemuser);
 
                                 // The time zone name is sent only when all three user settings are
                                 // present; otherwise an empty name goes to the service.
                                 // Entities[0] throws when the user has no settings row, and that
                                 // is handled by the inner catch.
-                                if (usersettings.Entities[0].Attributes.Contains("dateformatstring") && usersettings.Entities[0].Attributes["dateformatstring"] != null && usersettings.Entities[0].Attributes.Contains("localeid") && usersettings.Entities[0].Attributes["localeid"] != null && usersettings.Entities[0].Attributes.Contains("timezonecode") && usersettings.Entities[0].Attributes["timezonecode"] != null)
+                                if (systemuser.Entities[0].Attributes.Contains("dateformatstring") && systemuser.Entities[0].Attributes["dateformatstring"] != null && systemuser.Entities[0].Attributes.Contains("localeid") && systemuser.Entities[0].Attributes["localeid"] != null && systemuser.Entities[0].Attributes.Contains("timezonecode") && systemuser.Entities[0].Attributes["timezonecode"] != null)
                                 {
-                                    string localeid = Convert.ToString(usersettings.Entities[0].Attributes["localeid"]);
-                                    int timezonecode = Convert.ToInt32(usersettings.Entities[0].Attributes["timezonecode"]);
+                                    string localeid = Convert.ToString(systemuser.Entities[0].Attributes["localeid"]);
+                                    int timezonecode = Convert.ToInt32(systemuser.Entities[0].Attributes["timezonecode"]);
 
                                     QueryExpression query = new QueryExpression("timezonedefinition");
                                     query.ColumnSet = new ColumnSet("standardname");
@@ -149,27 +149,27 @@ namespace LicensePortalSharpoint
                                     }
                                 }
 
-                                string encryptedData = briritiadata.Entities[0].Attributes["new_value"].ToString();
-                                string product = briritiadata.Entities[0].Attributes["new_product"].ToString();
+                                string field1 = apildata.Entities[0].Attributes["new_value"].ToString();
+                                string field2 = apildata.Entities[0].Attributes["new_product"].ToString();
                                 string strtemplicense = "";
 
                                 // Temp data is optional, so an empty string is sent when it is
                                 // missing, while value and product are required and throw if
                                 // absent.
-                                if (briritiadata.Entities[0].Attributes.Contains("new_tempdata") && briritiadata.Entities[0].Attributes["new_tempdata"] != null)
+                                if (apildata.Entities[0].Attributes.Contains("new_tempdata") && apildata.Entities[0].Attributes["new_tempdata"] != null)
                                 {
-                                    strtemplicense = Convert.ToString(briritiadata.Entities[0].Attributes["new_tempdata"]);
+                                    strtemplicense = Convert.ToString(apildata.Entities[0].Attributes["new_tempdata"]);
                                 }
 
                                 // This is kept outside the try body's locals so the catch handlers
                                 // can return the stored product value.
-                                storedProduct = product;
+                                Encryptedvalues = field2;
                                 channelFactory = new ChannelFactory<DCRMPluginLicenseAddOnIService>(new CustomBinding(new HttpsTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress(licenseServiceAddress));
                                 channel = channelFactory.CreateChannel();
                                 // Arguments go in the service's order: encrypted data, temp
                                 // licence key, then the time zone's standard name.
                                 string Response = channel.AddPluginLicenseKey(
-                                        encryptedData,
+                                        field1,
                                         strtemplicense, standardname);
 
                                 // The service returns JSON text that is deserialized into the
@@ -192,19 +192,19 @@ namespace LicensePortalSharpoint
                                         {
                                             // The record is fetched again just before the update
                                             // so that only these three columns are written back.
-                                            Entity briritiadataUpdate = service.Retrieve("new_briritiadata", dataguid, new ColumnSet("new_product", "new_value", "new_tempdata"));
+                                            Entity accountUpdate = service.Retrieve("new_briritiadata", dataguid, new ColumnSet("new_product", "new_value", "new_tempdata"));
                                             // The stored value, product and temp data are replaced
                                             // by the service's encrypted data, SKU and licence
                                             // key, so the next check sends the confirmed licence.
-                                            briritiadataUpdate.Attributes["new_value"] = obj.EncryptedData;
-                                            briritiadataUpdate.Attributes["new_product"] = obj.SKU;
-                                            briritiadataUpdate.Attributes["new_tempdata"] = obj.LicenseKey;
-                                            service.Update(briritiadataUpdate);
+                                            accountUpdate.Attributes["new_value"] = obj.EncryptedData;
+                                            accountUpdate.Attributes["new_product"] = obj.SKU;
+                                            accountUpdate.Attributes["new_tempdata"] = obj.LicenseKey;
+                                            service.Update(accountUpdate);
 
                                             expirydate = obj.ExpiryDate;
-                                            if (usersettings.Entities.Count() > 0)
+                                            if (systemuser.Entities.Count() > 0)
                                             {
-                                                if (usersettings.Entities[0].Attributes.Contains("dateformatstring") && usersettings.Entities[0].Attributes["dateformatstring"] != null)
+                                                if (systemuser.Entities[0].Attributes.Contains("dateformatstring") && systemuser.Entities[0].Attributes["dateformatstring"] != null)
                                                 {
 
                                                     // The expiry date is read as "yyyy-MM-dd" before the
@@ -214,7 +214,7 @@ namespace LicensePortalSharpoint
                                                     string[] fullDate = obj.ExpiryDate.Split(' ');
                                                     string[] myDate = fullDate[0].Split('-');
 
-                                                    string dateformatstring = Convert.ToString(usersettings.Entities[0].Attributes["dateformatstring"]);
+                                                    string dateformatstring = Convert.ToString(systemuser.Entities[0].Attributes["dateformatstring"]);
                                                     int year = Convert.ToInt32(myDate[0]);
                                                     int month = Convert.ToInt32(myDate[1]);
                                                     int day = Convert.ToInt32(myDate[2]);
@@ -254,7 +254,7 @@ namespace LicensePortalSharpoint
                                 // Failure keeps the same nine-field layout: false, seven empty
                                 // fields, the exception message, then the stored product value, so
                                 // the caller can split it the same way as a success.
-                                context.OutputParameters["CheckSharepointLicenseResponse"] = false.ToString() + ",,,,,,," + ex.Message + "," + storedProduct;
+                                context.OutputParameters["CheckSharepointLicenseResponse"] = false.ToString() + ",,,,,,," + ex.Message + "," + Encryptedvalues;
 
                             }
                             finally
@@ -271,7 +271,7 @@ namespace LicensePortalSharpoint
 
                     // Only organization service faults are caught at this level; other exceptions
                     // escape before or outside the service call.
-                    context.OutputParameters["CheckSharepointLicenseResponse"] = false.ToString() + ",,,,,,," + ex.Message + "," + storedProduct;
+                    context.OutputParameters["CheckSharepointLicenseResponse"] = false.ToString() + ",,,,,,," + ex.Message + "," + Encryptedvalues;
 
                 }
             }
