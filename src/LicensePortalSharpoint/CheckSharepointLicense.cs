@@ -42,13 +42,16 @@ namespace LicensePortalSharpoint
             {
                 // Obtain the target entity from the input parameters.  
                 EntityReference entity = (EntityReference)context.InputParameters["Target"];
-                // Obtain the organization service reference which you will need for web service calls.
+                // Obtain the organization service reference which you will need for    
                 IOrganizationServiceFactory factory = (IOrganizationServiceFactory)serviceProvider.GetService(typeof(IOrganizationServiceFactory));
                 // Queries and updates run as the calling user, so that user's privileges decide
                 // what can be read and saved.
                 IOrganizationService service = factory.CreateOrganizationService(context.UserId);
+                //  web service calls.     
                 try
                 {
+                    string strToken = string.Empty;
+                    string Domain = "";
                     Guid entityid = entity.Id;
 
                     var queryexpressionbriritiadatacall = new QueryExpression
@@ -72,7 +75,7 @@ namespace LicensePortalSharpoint
 
                         // The data call row holds the id of the data row as text, and it is parsed
                         // into a Guid for the next query.
-                        Guid dataguid = new Guid(briritiadatacall.Entities[0].Attributes["new_datatableid"].ToString());
+                        Guid dataguid = new Guid((string)briritiadatacall.Entities[0].Attributes["new_datatableid"].ToString());
 
 
                         var queryexpressionbriritiadata = new QueryExpression
@@ -145,7 +148,7 @@ namespace LicensePortalSharpoint
                                     // definitions leave the name empty.
                                     if (timezonedefinitionresult.Entities.Count == 1)
                                     {
-                                        standardname = timezonedefinitionresult.Entities[0]["standardname"].ToString();
+                                        standardname = (timezonedefinitionresult.Entities[0]["standardname"]).ToString();
                                     }
                                 }
 
@@ -254,7 +257,7 @@ namespace LicensePortalSharpoint
                                 // Failure keeps the same nine-field layout: false, seven empty
                                 // fields, the exception message, then the stored product value, so
                                 // the caller can split it the same way as a success.
-                                context.OutputParameters["CheckSharepointLicenseResponse"] = false.ToString() + ",,,,,,," + ex.Message + "," + Encryptedvalues;
+                                context.OutputParameters["CheckSharepointLicenseResponse"] = (false).ToString() + ",,,,,,," + ex.Message + "," + Encryptedvalues;
 
                             }
                             finally
@@ -271,7 +274,7 @@ namespace LicensePortalSharpoint
 
                     // Only organization service faults are caught at this level; other exceptions
                     // escape before or outside the service call.
-                    context.OutputParameters["CheckSharepointLicenseResponse"] = false.ToString() + ",,,,,,," + ex.Message + "," + Encryptedvalues;
+                    context.OutputParameters["CheckSharepointLicenseResponse"] = (false).ToString() + ",,,,,,," + ex.Message + "," + Encryptedvalues;
 
                 }
             }
